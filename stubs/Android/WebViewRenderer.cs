@@ -5,6 +5,8 @@ using System;
 using System.ComponentModel;
 using Android.Content;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(Xamarin.Forms.Platform.Android.WebViewRenderer))]
+
 namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element

@@ -9,7 +9,17 @@ namespace CALLERIA.Tests
     {
         public static string NewFolder() => Directory.CreateTempSubdirectory("calleria").FullName;
 
-        public static string Run(string folder, params string[] commands)
+        public static readonly string[] ToUserId = { "type entryDomain localhost:8443", "tap buttonNext" };
+        public static readonly string[] ToPassword = { "type entryDomain localhost:8443", "tap buttonNext", "type entryUserId demo", "tap buttonNext" };
+        public static readonly string[] SignIn = { "type entryDomain localhost:8443", "tap buttonNext", "type entryUserId demo", "tap buttonNext", "type entryPasswd demo1234", "tap buttonNext" };
+
+        // What the device printed from the last screen on.
+        public static string Last(string output) => output.Substring(output.LastIndexOf("screen "));
+
+        public static string Run(string folder, params string[] commands) => Run(folder, true, commands);
+
+        // Without trust the stand-in server's certificate does not validate.
+        public static string Run(string folder, bool trusted, params string[] commands)
         {
             var start = new ProcessStartInfo("dotnet", typeof(DeviceConsole).Assembly.Location)
             {
@@ -18,6 +28,8 @@ namespace CALLERIA.Tests
                 RedirectStandardOutput = true,
             };
             start.Environment["HOME"] = folder;
+            if (!trusted)
+                start.Environment.Remove("SSL_CERT_FILE");
             using (var process = Process.Start(start))
             {
                 foreach (var command in commands)

@@ -47,9 +47,7 @@ namespace CALLERIA.Lib
 
             foreach (string key in data.Keys)
             {
-                // Keys and values are joined as given, without URL encoding, so values containing
-                // "&" or "=" change the form fields.
-                dataQuery.Add(string.Format("{0}={1}", key, data[key]));
+                dataQuery.Add(string.Format("{0}={1}", WebUtility.UrlEncode(key), WebUtility.UrlEncode(data[key])));
             }
 
             var bodyString = string.Join("&", dataQuery);
