@@ -90,7 +90,7 @@ namespace Android
                     : "tool " + name + ": " + ((ToolbarItem)item).Text);
         }
 
-        static void Command(string line)
+        public static void Command(string line)
         {
             var words = line.Split(new[] { ' ' }, 3);
             var item = words.Length > 1 ? Named(Shown).FirstOrDefault(named => named.Name == words[1]).Item : null;

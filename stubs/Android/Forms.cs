@@ -101,7 +101,8 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var shown in Descendants(page).OfType<Page>())
                 shown.IsPlatformEnabled = true;
             page.SendAppearing();
-            if (!renderers.ContainsKey(page))
+            // Its OnAppearing may have popped it again.
+            if (page == Shown && !renderers.ContainsKey(page))
                 renderers[page] = Descendants(page).OfType<WebView>().Select(view =>
                 {
                     var renderer = Registrar.Registered.GetHandlerForObject<WebViewRenderer>(view, context);
