@@ -103,9 +103,11 @@ namespace Android.Webkit
             Interfaces.Remove(interfaceName);
         }
 
-        // Fetches the page; the task gives the address it ended on.
+        // Fetches the page; the task gives the address it ended on. As on Android, the page comes
+        // back later through the main loop, never inside the call that asked for it.
         public async Task<string> LoadUrl(string url)
         {
+            await Task.Yield();
             using (var response = await client.GetAsync(url))
             {
                 return response.RequestMessage.RequestUri.AbsoluteUri;
