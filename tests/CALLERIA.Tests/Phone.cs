@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Android;
 
 namespace CALLERIA.Tests
@@ -10,8 +11,8 @@ namespace CALLERIA.Tests
         public static string NewFolder() => Directory.CreateTempSubdirectory("calleria").FullName;
 
         public static readonly string[] ToUserId = { "type entryDomain localhost:8443", "tap buttonNext" };
-        public static readonly string[] ToPassword = { "type entryDomain localhost:8443", "tap buttonNext", "type entryUserId demo", "tap buttonNext" };
-        public static readonly string[] SignIn = { "type entryDomain localhost:8443", "tap buttonNext", "type entryUserId demo", "tap buttonNext", "type entryPasswd demo1234", "tap buttonNext" };
+        public static readonly string[] ToPassword = ToUserId.Concat(new[] { "type entryUserId demo", "tap buttonNext" }).ToArray();
+        public static readonly string[] SignIn = ToPassword.Concat(new[] { "type entryPasswd demo1234", "tap buttonNext" }).ToArray();
 
         // What the device printed from the last screen on.
         public static string Last(string output) => output.Substring(output.LastIndexOf("screen "));
