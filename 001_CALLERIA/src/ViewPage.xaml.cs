@@ -68,7 +68,7 @@ namespace CALLERIA
         private void OpenUrl(string url) {
             //相対パスの場合、ドメインをつける
             if(url.IndexOf("../") > -1) {
-                url = url.Replace("../","https://" + App.UserInfo["domain"] + "/");
+                url = new Uri(new Uri("https://" + App.UserInfo["domain"] + "/"), url).AbsoluteUri;
             }
             System.Console.WriteLine("OpenURL:" + url);
             Browser.OpenAsync(url);
