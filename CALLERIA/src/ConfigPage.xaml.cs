@@ -17,7 +17,7 @@ namespace CALLERIA
         {
             InitializeComponent();
             buttonLogout.Clicked += ButtonLogout_Clicked;
-            (toolItemClose as ToolbarItem).Clicked += ToolItemClose_Clicked;
+            toolItemClose.Clicked += ToolItemClose_Clicked;
         }
 
         private async void ToolItemClose_Clicked(object sender, EventArgs e)

@@ -27,7 +27,7 @@ namespace CALLERIA.Lib
 
             using(var db = new SQLiteConnection(dataPath, true)) 
             {
-                listData = db.Query<ConfigData>("Select * From ConfigData");;
+                listData = db.Query<ConfigData>("Select * From ConfigData");
 
             }
             // Only the first row is used; returns null when nothing has been saved yet.

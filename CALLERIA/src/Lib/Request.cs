@@ -56,7 +56,7 @@ namespace CALLERIA.Lib
             try
             {
 
-                var req = (HttpWebRequest)WebRequest.Create((Server) + page);
+                var req = (HttpWebRequest)WebRequest.Create(Server + page);
                 req.Method = "POST";
                 req.ContentType = "application/x-www-form-urlencoded";
                 // Credentials are only set by the three-argument constructor; with the
