@@ -268,10 +268,10 @@ namespace CALLERIA
                 Dictionary<string, string> post = new Dictionary<string, string>();
                 post["function"] = "connect";
 
-                string json = request.Post("login.html", post);
+                string reply = request.Post("login.html", post);
                 // The server answers in plain text. Anything other than "connected" becomes
                 // App.Message, which the caller shows in the alert.
-                if (json != "connected") throw new Exception(json);
+                if (reply != "connected") throw new Exception(reply);
 
                 return true;
             }
@@ -293,9 +293,9 @@ namespace CALLERIA
                 post["function"] = "checkUser";
                 post["user_id"] = userInfo["user_id"];
 
-                string json = request.Post("login.html", post);
+                string reply = request.Post("login.html", post);
 
-                if (json != "succeed") throw new Exception(json);
+                if (reply != "succeed") throw new Exception(reply);
 
                 return true;
             }
@@ -319,18 +319,18 @@ namespace CALLERIA
                 post["password"] = userInfo["password"];
 
                 // The reply is split on ':', so "token:abc123" gives ["token", "abc123"] and only
-                // "abc123" is stored. Split always returns at least one element, so json[0] is
+                // "abc123" is stored. Split always returns at least one element, so reply[0] is
                 // always readable.
-                string[] json = request.Post("login.html", post).Split(new char[] { ':' });
+                string[] reply = request.Post("login.html", post).Split(new char[] { ':' });
                 // Any reply that does not start with "token" is rejoined and used as the error
                 // text shown in the password alert.
-                if (json[0] != "token")
-                    throw new Exception(String.Join(":", json)); // error
+                if (reply[0] != "token")
+                    throw new Exception(String.Join(":", reply)); // error
                 // A bare "token" reply passes the first check with only one element, so this guard
-                // is needed before json[1] is read.
-                if (json.Length < 2) throw new Exception("トークンが発行されませんでした。");
+                // is needed before reply[1] is read.
+                if (reply.Length < 2) throw new Exception("トークンが発行されませんでした。");
 
-                userInfo["token"] = json[1];
+                userInfo["token"] = reply[1];
                 CALLERIA.Lib.Config config = new CALLERIA.Lib.Config();
                 config.save(userInfo);
 
