@@ -67,8 +67,6 @@ namespace CALLERIA
             {
                 // モーダル時にも上部に戻るボタンを表示させるためにNavigationPageを使う。
                 App.UserInfo = userInfo;
-                // The page is wrapped in a NavigationPage so a back button shows at the top even
-                // when it is modal.
                 NavigationPage modalPage = new NavigationPage(new ViewPage());
                 modalPage.BarBackgroundColor = Color.LightGray;
                 modalPage.BarTextColor = Color.Black;
